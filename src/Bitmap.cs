@@ -28,6 +28,7 @@ public class Bitmap
   private Bitmap()
   {
     _LoadGraphicWithFolders();
+    _LoadAnimatorWithFolders();
   }
 
   /// <summary>
@@ -56,8 +57,6 @@ public class Bitmap
   /// </summary>
   void _LoadAnimatorWithFolders()
   {
-    // Nothing shown calls this, so poolAnime stays empty and GetAnimator returns null with an
-    // error logged.
     string dir = "Anime";
     RuntimeAnimatorController[] graphicFilePaths = Resources.LoadAll<RuntimeAnimatorController>(dir);
 

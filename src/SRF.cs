@@ -724,7 +724,7 @@ public class SRF : MonoBehaviour
         int align = -1;
         if (args[7] != string.Empty) align = int.Parse(args[7]);
 
-        Picture.Paint(file, label, x, y, scale, alfa, align);
+        Picture.Paint(label, file, x, y, scale, alfa, align);
     }
 
     //画像ファイルの差し替え
@@ -1194,7 +1194,7 @@ public class SRF : MonoBehaviour
         int action = 6;
         if (args[4] != string.Empty) action = int.Parse(args[4]);
 
-        UnitMgr.EnamyWaveCreate(id, num, level, action);
+        UnitMgr.EnamyWaveCreate(id, level, num, action);
     }
 
     void _Call_LaunchUnit(string[] args)

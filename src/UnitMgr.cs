@@ -65,8 +65,8 @@ public class UnitMgr : MonoBehaviour
   {
     // Runs before the first scene loads, so the manager exists before any scene script calls it.
     if (singleton == null) {
-      GameObject obj = new GameObject("Unit Manager");
-      singleton = obj.AddComponent<UnitMgr>();
+      GameObject manager = Resources.Load<GameObject>("Prefabs/System/UnitManager");
+      Instantiate(manager);
     }
     return singleton;
   }
