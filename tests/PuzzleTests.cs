@@ -7,7 +7,9 @@ public class PuzzleTests : GameTest
     {
         PlayerData.singleton.selectedChapter = chapter;
         if (chapter == 1) PlayerData.SetStageClearFlag("Stage1");
-        Do("click startButtom", "wait 90", "key Space", "wait 150", "tap", "tap", "wait 260");
+        Do("click startButtom", "wait 90", "key Space", "wait 150", "tap", "tap");
+        if (chapter == 1) Do("wait 30", "click 1", "wait 30");
+        Do("wait 260");
     }
 
     static string Move(string key, int times = 1)
