@@ -25,6 +25,9 @@ public abstract class GameTest : IDisposable
         HitParticle.Manager = null;
         HeartParticle.Manager = null;
         PoisonParticle.Manager = null;
+        DotBreakParticle.Manager = null;
+        DotHealParticle.Manager = null;
+        FireParticle.Manager = null;
         MoveParticle.Manager = null;
         StarParticle.Manager = null;
         SRF.SELECT = 0;

@@ -33,6 +33,7 @@ public class PuzzleTests : GameTest
         Assert.Contains("Player Mage (6, 0, 1)", shown);
         Do("wait 150");
         Assert.Contains("button nextButton", Player.Show());
+        Assert.True(Find("Mage").GetComponent<Animator>().GetBool("LoopSwing"));
         Assert.True(PlayerData.IsStageCleared("Stage1"));
         Do("click nextButton", "wait 90", "key RightArrow", "wait 20");
         shown = Player.Show();

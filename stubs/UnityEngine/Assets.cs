@@ -101,24 +101,24 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         static readonly bool[] buttons = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
         public static Vector3 mousePosition { get; set; }
 
         internal static void Reset()
         {
-            keys.Clear(); keysDown.Clear(); keysUp.Clear();
+            keys.Clear();
             Array.Clear(buttons); Array.Clear(buttonsDown); Array.Clear(buttonsUp);
             mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
         }
 
-        internal static void EndFrame() { keysDown.Clear(); keysUp.Clear(); Array.Clear(buttonsDown); Array.Clear(buttonsUp); }
+        internal static void EndFrame() { Array.Clear(buttonsDown); Array.Clear(buttonsUp); }
 
-        /// <summary>The start presses and releases keys; Down and Up last one frame.</summary>
+        /// <summary>The start presses and releases keys and buttons; a button's Down and Up last one frame.</summary>
         public static void SetKey(KeyCode key, bool held)
         {
-            if (held && keys.Add(key)) keysDown.Add(key);
-            if (!held && keys.Remove(key)) keysUp.Add(key);
+            if (held) keys.Add(key);
+            else keys.Remove(key);
         }
 
         public static void SetMouseButton(int button, bool held)
@@ -128,8 +128,6 @@ namespace UnityEngine
         }
 
         public static bool GetKey(KeyCode key) => keys.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
         public static bool GetMouseButton(int button) => buttons[button];
         public static bool GetMouseButtonDown(int button) => buttonsDown[button];
         public static bool GetMouseButtonUp(int button) => buttonsUp[button];

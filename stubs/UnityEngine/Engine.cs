@@ -26,8 +26,8 @@ namespace UnityEngine
             objects.Clear(); routines.Clear(); destroyQueue.Clear(); built.Clear();
             suspend = buildingAsset = 0;
             quit = false;
-            Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.Reset(); SceneManager.Reset();
             Screen.width = 800; Screen.height = 450;
+            Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.Reset(); SceneManager.Reset();
         }
 
         internal static void Register(GameObject go)

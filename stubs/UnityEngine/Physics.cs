@@ -46,7 +46,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Transform transform => collider?.transform;
         public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
     }
 
     public struct LayerMask
@@ -91,7 +90,7 @@ namespace UnityEngine
                     exit = Math.Min(exit, Math.Max(t1, t2));
                 }
                 if (enter <= exit && exit > 0 && enter <= maxDistance)
-                    yield return new RaycastHit { collider = c, distance = (float)enter, point = origin + dir * (float)enter };
+                    yield return new RaycastHit { collider = c, distance = (float)enter };
             }
         }
 
