@@ -405,6 +405,19 @@ public class MagicLogic : MonoBehaviour
                     {
                         OnClickAndoButton(undoButton.gameObject);
                     }
+
+                    if (Input.GetMouseButtonDown(0))
+                    {
+                        OnDragStart();
+                    }
+                    else if (Input.GetMouseButtonUp(0))
+                    {
+                        OnDragEnd();
+                    }
+                    if (isDrag)
+                    {
+                        OnFlic();
+                    }
                 }
                 break;
             case gState.Finish:

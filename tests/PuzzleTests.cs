@@ -78,6 +78,18 @@ public class PuzzleTests : GameTest
     }
 
     [Fact]
+    public void ADragStepsACellAndADragTowardsAWallOnlyTurns()
+    {
+        Enter(0);
+        Do("drag 60 0", "wait 40");
+        Assert.Contains("Player Mage (2, 0, 1)", Player.Show());
+        Assert.Equal(90f, Find("Mage").GetComponent<Unit3D>().AngleY);
+        Do("drag 0 60", "wait 40");
+        Assert.Contains("Player Mage (2, 0, 1)", Player.Show());
+        Assert.Equal(0f, Find("Mage").GetComponent<Unit3D>().AngleY);
+    }
+
+    [Fact]
     public void StarBlockMovesOneCellAPushAndSinksAsFloor()
     {
         Enter(1);

@@ -24,6 +24,8 @@ public class SupportTests : GameTest
         Assert.Equal(0f, Util.Cos(90), 3);
         Assert.Equal(1f, Util.Sin(90), 3);
         Assert.Equal(new Vector2(0.707f, 0.707f), Util.GetInputVector2() + new Vector2(0.707f, 0.707f));
+        Assert.Equal("chara", Util.GetSprite("Bitmap/chara", "chara").name);
+        Assert.Null(Util.GetSprite("Bitmap/chara", "other"));
 
         Do("click startButtom", "wait 90");
         GameObject a = new GameObject("a"), b = new GameObject("b");

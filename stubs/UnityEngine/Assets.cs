@@ -67,6 +67,7 @@ namespace UnityEngine
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
+            if (Load(path, typeof(T)) is T asset) return new[] { asset };
             string prefix = path.TrimEnd('/') + "/";
             IEnumerable<string> files = Directory.Exists(Path.Combine(root, path))
                 ? Directory.GetFiles(Path.Combine(root, path), "*", SearchOption.AllDirectories).Select(f => Path.ChangeExtension(Path.GetRelativePath(root, f), null).Replace('\\', '/'))
