@@ -849,7 +849,7 @@ public class MagicLogic : MonoBehaviour
 
         StartCoroutine(PushButtonMotion(btn));
 
-        if (SRF.IsExistLabel("ヒント"))
+        if (SRF.IsExistLabel(PlayerData.Language == "ENG" ? "Hints" : "ヒント"))
         {
             if (PlayerData.Language == "ENG")
             {

@@ -103,6 +103,7 @@ public class Picture : MonoBehaviour
     void _Paint(string name, string path, float px = 0, float py = 0, float sizeX = 0, float sizeY = 0, int layer = -1)
     {
         int index = _GetSpriteNum();
+        if (index < 0) return;
         ImageList[index].gameObject.name = name;
         ImageList[index].rectTransform.localPosition = new Vector2(px, py);
 

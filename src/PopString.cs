@@ -106,6 +106,7 @@ public class PopString : MonoBehaviour
         if (currentText == null)
         {
             Debug.LogError("DamagePop：くっ、テキストが足りない！");
+            return;
         }
 
         currentText.color = Util.StringToColor(color);

@@ -88,8 +88,7 @@ public class SRF : MonoBehaviour
     }
 
     /// <summary>
-    /// A second copy is destroyed, but Destroy is deferred. The remaining lines still run on that
-    /// copy this frame, including loading the script file.
+    /// A second copy is destroyed and stops here, so it loads no script and leaves STAGE as it is.
     /// </summary>
     void Awake () {
         Debug.Log("SRF起動");
@@ -101,6 +100,7 @@ public class SRF : MonoBehaviour
         else if (singleton != this)
         {
             Destroy(this.gameObject);
+            return;
         }
         DontDestroyOnLoad(this.gameObject);
         this.gameObject.name = "SRF";
@@ -143,9 +143,8 @@ public class SRF : MonoBehaviour
             Debug.LogError("Resources/Event/ に指定のシナリオテキストが見つかりません。");
             return false;
         }
-        // Splits on Environment.NewLine only, so a script saved with other line endings than the
-        // platform's stays as fewer, longer lines.
-        string[] scns = txt.text.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.None);//改行ごとにセリフを分割して、格納する。
+        // Splits on both CRLF and LF, so a script reads the same whatever line endings it was saved with.
+        string[] scns = txt.text.Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.None);//改行ごとにセリフを分割して、格納する。
         string str = string.Empty;
         for (int i = 0; i < scns.Length; i++)
         {
@@ -157,8 +156,9 @@ public class SRF : MonoBehaviour
             //続きの行を検索
             while (str.EndsWith("_"))
             {
-                str = str.Replace("_", string.Empty);
-                str += scns[i + 1].TrimStart();
+                // Only the trailing marker goes; underscores in names and text stay.
+                str = str.Remove(str.Length - 1);
+                if (i + 1 < scns.Length) str += scns[i + 1].TrimStart();
                 i++;
             }
             //セミコロン改行文字に変換

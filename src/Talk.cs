@@ -42,6 +42,7 @@ public class Talk : MonoBehaviour
 	private tMode _mode = tMode.Nomal;
 	[SerializeField, Range(0.1f, 10.0f)] private float _autoWait = 5.0f;
 	private float _autoCountTime = 0.0f;
+	private bool _isCancelClick = false;	// オート／スキップを解除したクリックを離すまで
 	
 	[SerializeField] private GameObject optionWindow;
 	[SerializeField] private Slider messageSpeedSlider;
@@ -210,7 +211,7 @@ public class Talk : MonoBehaviour
 		if(_mode == tMode.Skip)
 			_timeUntilDisplay = 0.001f;
 		else
-			_timeUntilDisplay = IntervalForCharacterDisplay * _currentText.Length;
+			_timeUntilDisplay = Mathf.Max(0.001f, IntervalForCharacterDisplay * _currentText.Length);
 		_displayedCharacter = -1;
 		
 		// The auto wait is reloaded for each line. It only counts down after the text is complete.
@@ -235,9 +236,15 @@ public class Talk : MonoBehaviour
 			if(Input.GetMouseButton(0) || Input.GetMouseButton(1)){
 				Debug.Log("Talk：オート／スキップを解除しました");
 				_mode = tMode.Nomal;
-				// Returning here keeps the same press from also advancing the line.
+				// Returning here, and until this click is released, keeps it from also advancing
+				// or completing the line.
+				_isCancelClick = true;
 				return;
 			}
+		}
+		if(_isCancelClick){
+			_isCancelClick = !Input.GetMouseButtonUp(0) && !Input.GetMouseButtonUp(1);
+			return;
 		}
 		
 		// ウィンドウの操作
@@ -352,6 +359,7 @@ public class Talk : MonoBehaviour
 		
 		_mode = tMode.Auto;
 		_autoCountTime = _autoWait;
+		clickCursor.SetActive(false);
 		
 		StartCoroutine(PushButtonMotion(obj));
 	}
@@ -375,6 +383,7 @@ public class Talk : MonoBehaviour
 		Sound.PlaySE("kettei-02");
 			
 		_mode = tMode.Skip;
+		clickCursor.SetActive(false);
 		
 		StartCoroutine(PushButtonMotion(obj));
 	}

@@ -246,9 +246,9 @@ public class Unit3D : Token3D {
       if (Skill.Contains("瀕死時速度ＵＰ") == true && Damage >= 0.75f) {
         condition -= 0.5f;
       }
-      // With 半減時速度ＵＰ and 瀕死時速度ＵＰ plus ファスト the factor reaches 0, so this unit acts every frame its
-      // timer advances.
-      return _interval * condition;
+      // With 半減時速度ＵＰ and 瀕死時速度ＵＰ plus ファスト the factor would reach 0; it stops at 0.25, the
+      // smallest step above, so the unit never acts every frame.
+      return _interval * Mathf.Max(condition, 0.25f);
     }
   }
 
@@ -400,9 +400,9 @@ public class Unit3D : Token3D {
   public void Escape() {
     Conditions.Clear();
     this.gameObject.SetActive(false);
-    // The canvas is switched on again so a relaunched NPC also shows it, matching what Start set
-    // only once.
-    unitCanvas.gameObject.SetActive(true);
+    // The canvas is switched on again for a relaunch, except for an NPC, which Start leaves
+    // without one.
+    unitCanvas.gameObject.SetActive(Party != uParty.NPC);
   }
   //戦闘不能
   public void Death() {
@@ -466,9 +466,9 @@ public class Unit3D : Token3D {
     }
     //既に存在してたらそこに状態異常を＋－する
     if (Conditions.ContainsKey(condition) == true) {
-      // Values above 1 are frozen, so stacking stops once a condition passes 1, but removal below
-      // still runs on each call.
-      if (Conditions[condition] <= 1.0f) {
+      // Values above 1 are frozen, so stacking stops once a condition passes 1; a negative value
+      // still cures it.
+      if (Conditions[condition] <= 1.0f || value < 0.0f) {
         Conditions[condition] += value;
       }
       //マイナスしたら状態異常を削除する

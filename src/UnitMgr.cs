@@ -23,7 +23,7 @@ public class UnitMgr : MonoBehaviour
 
   public static int currentTeamNumber = 0;
   /// <summary>
-  /// Four team slots. Each entry is a comma-joined row of nine unitList indexes (empty field for an
+  /// Four team slots. Each entry is a comma-joined row of nine ally names (empty field for an
   /// empty cell), written by SetTeamList and read by TeamLaunch.
   /// </summary>
   public static string[] teamList = new string[4];
@@ -658,13 +658,11 @@ public class UnitMgr : MonoBehaviour
     for (int i = 0; i < 9; i++) {
       Vector3 p = pos + positions[i];
       Unit3D unit = _GetUnit(p);
-      if (unit != null) {
-        // A unit found on the grid that is not an ally gives index -1. That value is saved and
-        // would fail in TeamLaunch when unitList[-1] is read.
-        int number = unitList.IndexOf(unit);
+      // Only allies join, by name, which stays right when other allies are removed before launch.
+      if (unit != null && unitList.Contains(unit)) {
         // Each of the nine cells adds a trailing comma, so the string splits into ten fields. The
         // last one is always empty and is never read.
-        line += number.ToString() + ",";
+        line += unit.name + ",";
       } else {
         line += ",";
       }
@@ -697,12 +695,10 @@ public class UnitMgr : MonoBehaviour
     
     string[] line = teamList[teamNumber].Split(',');
     for (int i = 0; i < 9; i++) {
-      string numberStr = line[i];
-      if (!string.IsNullOrEmpty(numberStr)) {
-        // Indexes refer to unitList order at save time. Removing allies in between shifts the
-        // indexes or leaves them out of range.
-        int number = int.Parse(numberStr);
-        Unit3D unit = unitList[number];
+      string unitName = line[i];
+      if (!string.IsNullOrEmpty(unitName)) {
+        // An ally removed since the team was saved is no longer in unitList.
+        Unit3D unit = unitList.Find(u => u.name == unitName);
         if (unit != null) {     // 保存されているユニットが存在しない場合は何もしない
 
           if (unit.isAlive) {

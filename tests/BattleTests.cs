@@ -31,6 +31,8 @@ public class BattleTests : GameTest
         Assert.Equal(1.5f, slime.Interval);
         slime.HP = 10;
         Assert.Equal(0.5f, slime.Interval);
+        slime.Skill.Add("半減時速度ＵＰ");
+        Assert.Equal(0.5f, slime.Interval);
         slime.Scale = 2f;
         Assert.Equal(264, slime.MaxHP);
     }

@@ -53,5 +53,6 @@ public class EffectTests : GameTest
         Assert.True(pop.rectTransform.position.y > start.y);
         Do("wait 60");
         Assert.Null(Find("PopText(Clone)"));
+        for (int i = 0; i <= 64; i++) PopString.Exec("1", Vector3.zero);
     }
 }

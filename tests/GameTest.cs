@@ -45,7 +45,7 @@ public abstract class GameTest : IDisposable
     protected string Script(string name, string text)
     {
         string path = Path.Combine(Resources.root, "Event", name + ".txt");
-        File.WriteAllText(path, text.Replace("\r\n", "\n"));
+        File.WriteAllText(path, text);
         written.Add(path);
         return name;
     }

@@ -154,5 +154,9 @@ public class PuzzleTests : GameTest
         Enter(0);
         Do("click hintButton", "wait 60");
         Assert.Contains("text talkText: A pushed block slides", Player.Show());
+        Do("tap", "tap", "wait 60");
+        SRF.UpdateScenario(Script("HintsOnly", "*Hints\ntalk システム\nEnglish only.\nend\nexit\n"));
+        Do("click hintButton", "wait 60");
+        Assert.Contains("text talkText: English only.", Player.Show());
     }
 }

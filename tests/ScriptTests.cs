@@ -11,7 +11,7 @@ incr score 2.5
 set x 7
 set x TRUE
 set x word
-set greeting hel_
+set greet_ing hel_
   lo
 goto jump
 set score 100
@@ -27,13 +27,13 @@ set never 1
     [Fact]
     public void LabelsGotoSetIncrAndWaitRunALineAFrameUntilExit()
     {
-        Run("Variables", Variables);
+        Run("Variables", Variables.Replace("\n", "\r\n"));
         Do("wait 20");
         Assert.Equal(3.5f, SRF.GetFloat("score"));
         Assert.Equal(7f, SRF.GetFloat("x"));
         Assert.True(SRF.GetBool("x"));
         Assert.Equal("word", SRF.GetString("x"));
-        Assert.Equal("hello", SRF.GetString("greeting"));
+        Assert.Equal("hello", SRF.GetString("greet_ing"));
         Assert.Equal(4f, SRF.GetFloat("fresh"));
         Assert.Equal(0f, SRF.GetFloat("after"));
         Assert.True(SRF.singleton.enabled);
@@ -154,6 +154,9 @@ exit
         Assert.InRange(TalkText.Length, 1, 5);
         Do("click autoButton", "wait 30");
         Assert.Equal("そうですね。", TalkText);
+        Do("tap", "wait 60");
+        Assert.Equal("そうですね。", TalkText);
+        Do("click autoButton");
         Do("wait 40");
         Assert.Equal("", Find<Text>("nameLabel").text);
         Do("tap", "wait 200");
@@ -234,6 +237,9 @@ exit
         Run("Img5", "clearimg\nexit\n");
         Do("wait 3");
         Assert.DoesNotContain("picture", Player.Show());
+        for (int i = 0; i <= 10; i++) Picture.Paint("p" + i, "chara");
+        Assert.NotNull(Find("p9"));
+        Assert.Null(Find("p10"));
     }
 
     [Fact]

@@ -75,18 +75,23 @@ exit
     public void TeamIsSavedByGridAndLaunchedAroundAPoint()
     {
         Unit3D a = UnitMgr.Create(Unit3D.uParty.Ally, "Mage", 1, -1, 1);
+        Unit3D b = UnitMgr.Create(Unit3D.uParty.Ally, "Slime", 1, 1, 1);
+        UnitMgr.Create(Unit3D.uParty.Enemy, "Slime", 1, 0, 0);
         Do("wait 2");
         UnitMgr.SetTeamList(Vector3.zero, 1);
-        Assert.Equal("0,,,,,,,,,", UnitMgr.teamList[1]);
+        Assert.Equal("Mage,,Slime,,,,,,,", UnitMgr.teamList[1]);
         a.Escape();
         UnitMgr.TeamLaunch(new Vector3(5, 0, 5), 1);
         Assert.Equal(new Vector3(4, 0, 6), a.transform.position);
         Assert.Equal(180f, a.AngleY, 1);
-        Assert.Equal(new[] { a }, UnitMgr.activeAllyList);
+        Assert.Equal(new[] { a, b }, UnitMgr.activeAllyList);
         UnitMgr.TeamLaunch(Vector3.zero, 1);
         Do("wait 20");
         Assert.Equal(new Vector3(-1, 0, 1), a.transform.position);
         Assert.Contains("LowJump", a.GetAnimator.triggers);
+        UnitMgr.Destroy("Mage");
+        UnitMgr.TeamLaunch(Vector3.zero, 1);
+        Assert.Equal(new[] { b }, UnitMgr.activeAllyList);
     }
 
     [Fact]
