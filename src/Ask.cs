@@ -96,7 +96,7 @@ public class Ask : MonoBehaviour {
                 Debug.LogError("ボタン用のプレハブがないよ。 指定してあるか確認してケロ");
             }
             for (int i = 0; i < Ask.NUM_BUTTON; ++i) {
-                GameObject btn = (GameObject)Instantiate(this.askButtonPrefab, Vector3.zero, Quaternion.identity);
+                GameObject btn = Instantiate(this.askButtonPrefab, Vector3.zero, Quaternion.identity);
                 btn.transform.SetParent(this.askButtonFolder.transform, false);
                 // OnClick parses this name into SRF.SELECT, so it must stay a plain integer.
                 btn.name = (i + 1).ToString();

@@ -20,9 +20,9 @@ public class CameraAdjuster3D : MonoBehaviour
     var baseFieldOfView = camera.fieldOfView;
 
     // 基準となる画面比率
-    var baseAspect = (float)BaseAspectHeight / (float)BaseAspectWidth;
+    var baseAspect = (float)BaseAspectHeight / BaseAspectWidth;
     // 現在の画面比率
-    var currentAspect = (float)Screen.height / (float)Screen.width;
+    var currentAspect = (float)Screen.height / Screen.width;
 
     // 開発時の画面比率と実機の画面比率の比
     var fieldOfViewRate = 0f;

@@ -142,7 +142,7 @@ public class Unit3D : Token3D {
     get {
       // 0 at full HP, 1 at zero; the half and near-death skill checks compare against 0.5 and 0.75
       // of this.
-      return 1f - (float)HP / (float)MaxHP;
+      return 1f - (float)HP / MaxHP;
     }
   }
   //最終攻撃力（レベルと状態異常を依存）
@@ -310,7 +310,7 @@ public class Unit3D : Token3D {
       ActiveTimer = 0;
     }
     //HpGageの更新
-    hpSlider.value = Mathf.Clamp01((float)HP / (float)MaxHP);
+    hpSlider.value = Mathf.Clamp01((float)HP / MaxHP);
   }
 
   //ＨＰが変化する場合はこのメソッドを使用のこと
@@ -323,7 +323,7 @@ public class Unit3D : Token3D {
     //ＨＰを減らす
     HP = Mathf.Max((HP - dam), 0);
     //HpGageの更新
-    hpSlider.value = Mathf.Clamp01((float)HP / (float)MaxHP);
+    hpSlider.value = Mathf.Clamp01((float)HP / MaxHP);
     //ＨＰが最低値になら死亡
     if (HP <= 0) {
       Death();
@@ -333,7 +333,7 @@ public class Unit3D : Token3D {
     //回復できないように上限を追加
     HP = Mathf.Min((HP + recover), MaxHP);
     //HpGageの更新
-    hpSlider.value = Mathf.Clamp01((float)HP / (float)MaxHP);
+    hpSlider.value = Mathf.Clamp01((float)HP / MaxHP);
   }
   public void FullRecover() {
     // A large value is clamped to MaxHP by RecoverHP, so this always fills HP whatever the level
@@ -680,7 +680,7 @@ public class Unit3D : Token3D {
 
     Vector3 start = shotBullte.transform.position + transform.TransformDirection(Vector3.forward) * 0.25f;
     // Aims half a unit short of the target and half a unit up, so the shot ends in front of it.
-    Vector3 end = target.transform.position + Vector3.up * 0.5f - transform.TransformDirection(Vector3.forward) * 0.5f;;
+    Vector3 end = target.transform.position + Vector3.up * 0.5f - transform.TransformDirection(Vector3.forward) * 0.5f;
     Vector3 distance = end - start;
     //Y軸の最高移動距離
     Vector3 high = Vector3.zero;
@@ -719,7 +719,7 @@ public class Unit3D : Token3D {
     shotBullte.SetActive(true);
     shotBullte.transform.LookAt(target.transform);
     Vector3 start = shotBullte.transform.position;
-    Vector3 end = target.transform.position - transform.TransformDirection(Vector3.forward) * 0.5f;;
+    Vector3 end = target.transform.position - transform.TransformDirection(Vector3.forward) * 0.5f;
     Vector3 distance = end - start;
     float currentTime = 0.0f;
     while (currentTime < time) {
