@@ -35,12 +35,12 @@ public class Util {
     #endregion
     /// <summary>度数法で角度を出してやる奴.</summary>
     public static float Cos(float deg) {
-        // The factor is pi/180, so deg 90 becomes about 1.5708 rad and Cos gives about 0.
-        return Mathf.Cos(0.017453292f * deg);
+        // deg 90 becomes about 1.5708 rad, so Cos gives about 0.
+        return Mathf.Cos(Mathf.Deg2Rad * deg);
     }
 
     public static float Sin(float deg) {
-        return Mathf.Sin(0.017453292f * deg);
+        return Mathf.Sin(Mathf.Deg2Rad * deg);
     }
 
     /// <summary>hitman→target に対する角度（Degree 度数法）を求める</summary>
