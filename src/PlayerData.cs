@@ -74,10 +74,8 @@ public class PlayerData {
 	static public void Load() {
 		singleton = SaveData.GetClass("PlayerData", new PlayerData ());
 		
-		PlayerData loaded_data = singleton;
-		
-		Sound.SetBgmVolume(loaded_data.bgmVolume);
-		Sound.SetSeVolume(loaded_data.seVolume);
+		Sound.SetBgmVolume(singleton.bgmVolume);
+		Sound.SetSeVolume(singleton.seVolume);
     }
 	
 	static public void Delete()

@@ -335,8 +335,7 @@ public class UnitMgr : MonoBehaviour
   /// <summary>名前でユニットを検索し、向きを設定する </summary>
   public static void SetAngle(string name, float rx, float ry, float rz)
   {
-    Vector3 d = new Vector3(rx, ry, rz);
-    GetInstance()._SetAngle(name, d);
+    GetInstance()._SetAngle(name, new Vector3(rx, ry, rz));
   }
   public static void SetAngle(string name, Vector3 direction)
   {

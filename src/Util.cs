@@ -97,9 +97,7 @@ public class Util {
         float dx = Mathf.Abs(p1.x - p2.x);
         float dy = Mathf.Abs(p1.y - p2.y);
         // Only x and y count; for example, dx 3 and dy 4 give 5.
-        float size = Mathf.Sqrt((dx * dx) + (dy * dy));
-
-        return size;
+        return Mathf.Sqrt((dx * dx) + (dy * dy));
     }
 
     public static float GetRange2D(Vector3 a, Vector3 b) {
@@ -108,9 +106,7 @@ public class Util {
 
         float dx = Mathf.Abs(p1.x - p2.x);
         float dy = Mathf.Abs(p1.y - p2.y);
-        float size = Mathf.Sqrt((dx * dx) + (dy * dy));
-
-        return size;
+        return Mathf.Sqrt((dx * dx) + (dy * dy));
     }
     public static Vector2 GetInputVector2() {
         float x = Input.GetAxisRaw("Horizontal");
@@ -169,8 +165,7 @@ public class Util {
         if (hitUi.transform != null) {
             // GetComponent returns null when the hit object lacks the component, so callers see
             // the same result for a miss and for a wrong type.
-            Type tObj = hitUi.transform.gameObject.GetComponent<Type>();
-            return tObj;
+            return hitUi.transform.gameObject.GetComponent<Type>();
         }
         return default(Type);
     }
@@ -196,8 +191,7 @@ public class Util {
 
         RaycastHit hit;
         if (Physics.Raycast(ray, out hit, float.PositiveInfinity, mask)) {
-            Type tObj = hit.collider.transform.GetComponent<Type>();
-            return tObj;
+            return hit.collider.transform.GetComponent<Type>();
         }
 
         return default(Type);
@@ -240,8 +234,7 @@ public class Util {
             hitUi = Physics2D.Linecast(pos, pos);
         }
         if (hitUi.transform != null) {
-            Type tObj = hitUi.transform.gameObject.GetComponent<Type>();
-            return tObj;
+            return hitUi.transform.gameObject.GetComponent<Type>();
         }
         return default(Type);
     }
@@ -251,15 +244,13 @@ public class Util {
     public static Vector2 GetWorldMax() {
         // Viewport (1,1) is the top-right corner of the main camera's view, which for an
         // orthographic camera is the maximum visible world x and y.
-        Vector2 world = Camera.main.ViewportToWorldPoint(Vector2.one);
-        return world;
+        return Camera.main.ViewportToWorldPoint(Vector2.one);
     }
 
     /// <summary>ワールド座標の左下</summary>
     /// <returns>ワールド座標の左下を返す</returns>
     public static Vector2 GetWorldMin() {
-        Vector2 world = Camera.main.ViewportToWorldPoint(Vector2.zero);
-        return world;
+        return Camera.main.ViewportToWorldPoint(Vector2.zero);
     }
 
 
