@@ -40,9 +40,9 @@ public class Bitmap
     if (isLoaded) return;
 
     string dir = "Bitmap";
-    Sprite[] graphicFilePaths = Resources.LoadAll<Sprite>(dir);
+    Sprite[] sprites = Resources.LoadAll<Sprite>(dir);
 
-    foreach(var data in graphicFilePaths) {
+    foreach(var data in sprites) {
       // Add throws if two sprites under Bitmap share a name.
       poolSprite.Add(data.name, data);
     }
@@ -58,9 +58,9 @@ public class Bitmap
   void _LoadAnimatorWithFolders()
   {
     string dir = "Anime";
-    RuntimeAnimatorController[] graphicFilePaths = Resources.LoadAll<RuntimeAnimatorController>(dir);
+    RuntimeAnimatorController[] controllers = Resources.LoadAll<RuntimeAnimatorController>(dir);
 
-    foreach (var data in graphicFilePaths) {
+    foreach (var data in controllers) {
       // Add throws if two controllers share a name.
       poolAnime.Add(data.name, data);
     }

@@ -1055,8 +1055,8 @@ public class SRF : MonoBehaviour
         else
         {
             bool result2 = false;
-            bool isLogicalAnd = bool.TryParse(args[2], out result2);
-            if (isLogicalAnd)
+            bool isBool = bool.TryParse(args[2], out result2);
+            if (isBool)
             {
                 _Call_SetBoolen(args);
             }

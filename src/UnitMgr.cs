@@ -323,11 +323,11 @@ public class UnitMgr : MonoBehaviour
   void _Look(string name, string target)
   {
     Unit3D unit = GetUnit(name);
-    Unit3D _t = GetUnit(target);
-    if( unit != null && _t != null) {
+    Unit3D targetUnit = GetUnit(target);
+    if( unit != null && targetUnit != null) {
       // LookAt takes a world position. Passing localPosition works only because the unit folders
       // sit at the origin.
-      unit.transform.LookAt(_t.transform.localPosition);
+      unit.transform.LookAt(targetUnit.transform.localPosition);
     }
   }
 
