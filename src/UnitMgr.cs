@@ -23,7 +23,7 @@ public class UnitMgr : MonoBehaviour
 
   public static int currentTeamNumber = 0;
   /// <summary>
-  /// Four team slots. Each entry is a comma-joined row of nine ally names (empty field for an
+  /// Four team slots. Each entry is a comma-joined row of nine ally instance IDs (empty field for an
   /// empty cell), written by SetTeamList and read by TeamLaunch.
   /// </summary>
   public static string[] teamList = new string[4];
@@ -657,11 +657,11 @@ public class UnitMgr : MonoBehaviour
     for (int i = 0; i < 9; i++) {
       Vector3 p = pos + positions[i];
       Unit3D unit = _GetUnit(p);
-      // Only allies join, by name, which stays right when other allies are removed before launch.
+      // Only allies join, by instance ID, which tells apart allies that share a name.
       if (unit != null && unitList.Contains(unit)) {
         // Each of the nine cells adds a trailing comma, so the string splits into ten fields. The
         // last one is always empty and is never read.
-        line += unit.name + ",";
+        line += unit.GetInstanceID() + ",";
       } else {
         line += ",";
       }
@@ -694,10 +694,10 @@ public class UnitMgr : MonoBehaviour
     
     string[] line = teamList[teamNumber].Split(',');
     for (int i = 0; i < 9; i++) {
-      string unitName = line[i];
-      if (!string.IsNullOrEmpty(unitName)) {
+      string unitID = line[i];
+      if (!string.IsNullOrEmpty(unitID)) {
         // An ally removed since the team was saved is no longer in unitList.
-        Unit3D unit = unitList.Find(u => u.name == unitName);
+        Unit3D unit = unitList.Find(u => u.GetInstanceID().ToString() == unitID);
         if (unit != null) {     // 保存されているユニットが存在しない場合は何もしない
 
           if (unit.isAlive) {

@@ -79,7 +79,7 @@ exit
         UnitMgr.Create(Unit3D.uParty.Enemy, "Slime", 1, 0, 0);
         Do("wait 2");
         UnitMgr.SetTeamList(Vector3.zero, 1);
-        Assert.Equal("Mage,,Slime,,,,,,,", UnitMgr.teamList[1]);
+        Assert.Equal($"{a.GetInstanceID()},,{b.GetInstanceID()},,,,,,,", UnitMgr.teamList[1]);
         a.Escape();
         UnitMgr.TeamLaunch(new Vector3(5, 0, 5), 1);
         Assert.Equal(new Vector3(4, 0, 6), a.transform.position);
@@ -92,6 +92,16 @@ exit
         UnitMgr.Destroy("Mage");
         UnitMgr.TeamLaunch(Vector3.zero, 1);
         Assert.Equal(new[] { b }, UnitMgr.activeAllyList);
+        UnitMgr.EscapeAll(Unit3D.uParty.Ally);
+        Run("Map", "changemap Stage1\nchangemap Stage2\nexit\n");
+        Do("wait 3");
+        Unit3D first = UnitMgr.GetUnit(new Vector3(1, 0, 1)), second = UnitMgr.GetUnit(new Vector3(1, 0, 2));
+        Assert.Equal(first.name, second.name);
+        UnitMgr.SetTeamList(new Vector3(1, 0, 1), 2);
+        UnitMgr.EscapeAll(Unit3D.uParty.Ally);
+        UnitMgr.TeamLaunch(new Vector3(4, 0, 5), 2);
+        Assert.Equal(new Vector3(4, 0, 5), first.transform.position);
+        Assert.Equal(new Vector3(4, 0, 6), second.transform.position);
     }
 
     [Fact]

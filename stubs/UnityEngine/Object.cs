@@ -10,6 +10,9 @@ namespace UnityEngine
     {
         string objectName = "";
         internal bool destroyed;
+        static int lastInstanceID;
+        readonly int instanceID = ++lastInstanceID;
+        public int GetInstanceID() => instanceID;
         public virtual string name { get => objectName; set => objectName = value; }
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
